@@ -138,6 +138,19 @@ public class GameTests
     }
 
     [Fact]
+    public void AYankThatBreaksABondFartherAlongTheChainDropsTheCutOffDots()
+    {
+        Bond(_dot);
+        for (var i = 0; i < 3; i++)
+            _first.AddEnergy();
+        Drag(_dot.gameObject, _vampire.transform.position);
+        Release();
+        Drag(_first.gameObject, _first.transform.position + new Vector3(-6, 6, 0), 30);
+        Assert.False(_vampire._isActive);
+        Assert.Equal(new[] { _first, _dot }, LevelMgr.Instance._dotList);
+    }
+
+    [Fact]
     public void AnOrbReleasedOnABondedDotStrengthensItsBonds()
     {
         var bond = Bond(_dot);
@@ -219,12 +232,10 @@ public class GameTests
         _first.TouchOthers(_dot);
         _first.TouchOthers(_vampire);
         Unlink(_first, _vampire);
-        LevelMgr.Instance.BreakBond(_vampire, _first);
         Assert.False(_vampire._isActive);
         Assert.True(_first._isActive && _dot._isActive);
 
         Unlink(_first, _dot);
-        LevelMgr.Instance.BreakBond(_dot, _first);
         Assert.False(_first._isActive);
         Assert.Equal(new[] { _dot }, LevelMgr.Instance._dotList);
     }
@@ -236,7 +247,6 @@ public class GameTests
         _first.TouchOthers(_vampire);
         _dot.TouchOthers(_vampire);
         Unlink(_first, _dot);
-        LevelMgr.Instance.BreakBond(_first, _dot);
         Assert.Equal(new[] { _first, _dot, _vampire }, LevelMgr.Instance._dotList);
         Assert.All(LevelMgr.Instance._dotList, d => Assert.True(d._isActive));
     }

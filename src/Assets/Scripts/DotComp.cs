@@ -168,7 +168,7 @@ public class DotComp : MonoBehaviour
             _bonds.Remove(bond);
         }
 
-        if (_isSeeking == true)
+        if (_isSeeking == true || (dot._isSeeking == false && dot._connectedDots.Contains(this) == false))
             LevelMgr.Instance.BreakBond(this, dot);
     }
 
